@@ -1,0 +1,9 @@
+namespace Pcc3ToPdf.XmlValues
+{
+    public class XmlValue
+    {
+        public string Id { get; set; }
+        
+        public string Value { get; set; }
+    }
+}

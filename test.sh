@@ -2,8 +2,14 @@
 # Builds and tests both programs; installs what a new machine lacks first.
 set -euo pipefail
 cd "$(dirname "$0")"
-if ! dpkg -s mono-devel >/dev/null 2>&1; then
+if ! dpkg -s mono-devel cups >/dev/null 2>&1; then
   apt-get update -q
-  DEBIAN_FRONTEND=noninteractive apt-get install -y -q --no-install-recommends mono-devel
+  DEBIAN_FRONTEND=noninteractive apt-get install -y -q --no-install-recommends mono-devel cups
 fi
+# PrintPdf prints through CUPS to the raw queue Office; its printer is whatever listens on 127.0.0.1:9100.
+pgrep -x cupsd >/dev/null || cupsd
+until lpstat -r | grep -q "is running"; do sleep 1; done
+lpadmin -p Office -E -v socket://127.0.0.1:9100
+cancel -a Office 2>/dev/null || true
 dotnet test 001_Pcc3ToPdf/src/Pcc3ToPdf.Tests
+dotnet test 002_PrintPdf/src/PrintTest/PrintPdf.Tests

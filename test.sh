@@ -2,7 +2,7 @@
 # Builds and tests both programs; installs what a new machine lacks first.
 set -euo pipefail
 cd "$(dirname "$0")"
-if ! dpkg -s mono-devel cups >/dev/null 2>&1; then
+if [ "$(dpkg-query -W -f='${db:Status-Status} ' mono-devel cups 2>/dev/null)" != "installed installed " ]; then
   apt-get update -q
   DEBIAN_FRONTEND=noninteractive apt-get install -y -q --no-install-recommends mono-devel cups
 fi

@@ -1,5 +1,4 @@
 using System;
-using System.Diagnostics;
 using System.IO;
 using iTextSharp.text;
 using iTextSharp.text.pdf;
@@ -38,23 +37,11 @@ namespace Pcc3ToPdf.Tests
             return path;
         }
 
-        private static int Run(string arguments, out string output)
-        {
-            var exe = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Pcc3ToPdf.exe");
-            var info = new ProcessStartInfo("mono", $"\"{exe}\" {arguments}") { UseShellExecute = false, RedirectStandardOutput = true, RedirectStandardError = true };
-            using (var process = Process.Start(info))
-            {
-                output = process.StandardOutput.ReadToEnd() + process.StandardError.ReadToEnd();
-                process.WaitForExit();
-                return process.ExitCode;
-            }
-        }
-
         [Fact]
         public void FillsTemplateFieldsFromDataXml()
         {
             var output = Path.Combine(dir, "out.pdf");
-            Assert.Equal(0, Run($"\"{MakeData()}\" \"{MakeForm()}\" \"{output}\"", out var log));
+            Assert.Equal(0, Mono.Run("Pcc3ToPdf.exe", $"\"{MakeData()}\" \"{MakeForm()}\" \"{output}\"", out var log));
             Assert.Contains("10 = iTextSharp.text.pdf.AcroFields+Item", log);
             var fields = new PdfReader(output).AcroFields;
             Assert.Equal("1234567890", fields.GetField("1"));
@@ -66,10 +53,10 @@ namespace Pcc3ToPdf.Tests
         public void OutputDefaultsToDataNameAndMissingArgumentsFail()
         {
             var data = MakeData();
-            Assert.Equal(0, Run($"\"{data}\" \"{MakeForm()}\"", out var log));
+            Assert.Equal(0, Mono.Run("Pcc3ToPdf.exe", $"\"{data}\" \"{MakeForm()}\"", out var log));
             Assert.Contains("Save to " + Path.Combine(dir, "data.pdf"), log);
             Assert.Equal("Jan Kowalski", new PdfReader(Path.Combine(dir, "data.pdf")).AcroFields.GetField("9"));
-            Assert.Equal(1, Run($"\"{data}\"", out log));
+            Assert.Equal(1, Mono.Run("Pcc3ToPdf.exe", $"\"{data}\"", out log));
         }
     }
 }

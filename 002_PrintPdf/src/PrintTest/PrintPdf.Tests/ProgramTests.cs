@@ -1,5 +1,4 @@
 using System;
-using System.Diagnostics;
 using System.IO;
 using System.Net;
 using System.Net.Sockets;
@@ -9,18 +8,6 @@ namespace PrintPdf.Tests
 {
     public class ProgramTests
     {
-        private static int Run(string arguments, out string output)
-        {
-            var exe = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "PrintPdf.exe");
-            var info = new ProcessStartInfo("mono", $"\"{exe}\" {arguments}") { UseShellExecute = false, RedirectStandardOutput = true, RedirectStandardError = true };
-            using (var process = Process.Start(info))
-            {
-                output = process.StandardOutput.ReadToEnd() + process.StandardError.ReadToEnd();
-                process.WaitForExit();
-                return process.ExitCode;
-            }
-        }
-
         [Fact]
         public void SendsPdfUnchangedToPrinter()
         {
@@ -33,7 +20,7 @@ namespace PrintPdf.Tests
             printer.Start();
             try
             {
-                Assert.Equal(0, Run($"Office \"{pdf}\" duplex", out var output));
+                Assert.Equal(0, Mono.Run("PrintPdf.exe", $"Office \"{pdf}\" duplex", out var output));
                 var accept = printer.AcceptTcpClientAsync();
                 Assert.True(accept.Wait(TimeSpan.FromSeconds(60)), "no print job arrived: " + output);
                 using (var client = accept.Result)
@@ -52,7 +39,7 @@ namespace PrintPdf.Tests
         [Fact]
         public void PrintsUsageWithoutFile()
         {
-            Run("Office", out var output);
+            Mono.Run("PrintPdf.exe", "Office", out var output);
             Assert.Contains("usage: printpdf printer_name pdf_file_path [duplex]", output);
         }
     }

@@ -1,7 +1,9 @@
 using System;
+using System.Diagnostics;
 using System.IO;
 using System.Net;
 using System.Net.Sockets;
+using System.Text.RegularExpressions;
 using Xunit;
 
 namespace PrintPdf.Tests
@@ -28,6 +30,13 @@ namespace PrintPdf.Tests
                 {
                     client.GetStream().CopyTo(received);
                     Assert.Equal(bytes, received.ToArray());
+                }
+                // duplex asks CUPS for a two-sided job
+                var job = Regex.Match(output, @"request id is Office-(\d+)").Groups[1].Value;
+                var info = new ProcessStartInfo("ipptool", $"-tv ipp://localhost/jobs/{job} get-job-attributes.test") { UseShellExecute = false, RedirectStandardOutput = true };
+                using (var ipptool = Process.Start(info))
+                {
+                    Assert.Contains("sides (keyword) = two-sided-long-edge", ipptool.StandardOutput.ReadToEnd());
                 }
             }
             finally

@@ -27,7 +27,7 @@ namespace PrintPdf {
                 Prs = new PrinterSettings();
                 kpDuplex = Prs.Duplex;
                 Prs.PrinterName = printerName;
-                Prs.Duplex = Duplex.Default;
+                Prs.Duplex = Duplex.Vertical;
             }
 
             string FilePath = fileLoc;
@@ -36,7 +36,7 @@ namespace PrintPdf {
 
             IPrinter Printer = new Printer();
 
-            Printer.PrintRawFile(szPrinter, FilePath, DocName, false);
+            Printer.PrintRawFile(szPrinter, FilePath, DocName, false, Prs);
 
             if (printDuplex && Prs != null) {
                 Prs.Duplex = kpDuplex;

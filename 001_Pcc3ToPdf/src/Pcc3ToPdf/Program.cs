@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Text;
 using CommandLine;
 using iTextSharp.text.pdf;
 using NLog;
@@ -31,7 +30,6 @@ namespace Pcc3ToPdf
                     Console.WriteLine($@"Save to {options.OutputPdf}");
 
                     var pdfReader = new PdfReader(options.TemplatePdf);
-                    var allFieldNames = new StringBuilder();
                     foreach (KeyValuePair<string, AcroFields.Item> de in pdfReader.AcroFields.Fields)
                     {
                         logger.Info($"{de.Key} = {de.Value.GetType()}");

@@ -30,13 +30,11 @@ namespace PrintPdf {
                 Prs.Duplex = Duplex.Vertical;
             }
 
-            string FilePath = fileLoc;
             string DocName = Path.GetFileName(fileLoc);
-            string szPrinter = printerName;
 
             IPrinter Printer = new Printer();
 
-            Printer.PrintRawFile(szPrinter, FilePath, DocName, false, Prs);
+            Printer.PrintRawFile(printerName, fileLoc, DocName, false, Prs);
 
             if (printDuplex && Prs != null) {
                 Prs.Duplex = kpDuplex;
